@@ -106,7 +106,7 @@ public class RadioToggle : MonoBehaviour
                 selectedIndex = toggled;
             }
             
-            if (playerPrefsKey != "Null")
+            if (playerPrefsKey != "None")
                 PlayerPrefs.SetString(playerPrefsKey, toggleButtons[selectedIndex].name);
         }
     } 

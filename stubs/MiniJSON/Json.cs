@@ -1,0 +1,48 @@
+// Stand-in for the MiniJSON script: Json.Deserialize, with the parsing handed to System.Text.Json.
+// Objects become Dictionary<string, object> (keys in document order), arrays List<object>, and
+// numbers long or double.
+using System.Collections.Generic;
+using System.Text.Json;
+
+namespace MiniJSON
+{
+    public static class Json
+    {
+        public static object Deserialize(string json)
+        {
+            try
+            {
+                using (JsonDocument doc = JsonDocument.Parse(json)) return Convert(doc.RootElement);
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+        }
+
+        static object Convert(JsonElement e)
+        {
+            switch (e.ValueKind)
+            {
+                case JsonValueKind.Object:
+                    Dictionary<string, object> dict = new Dictionary<string, object>();
+                    foreach (JsonProperty p in e.EnumerateObject()) dict[p.Name] = Convert(p.Value);
+                    return dict;
+                case JsonValueKind.Array:
+                    List<object> list = new List<object>();
+                    foreach (JsonElement item in e.EnumerateArray()) list.Add(Convert(item));
+                    return list;
+                case JsonValueKind.String:
+                    return e.GetString();
+                case JsonValueKind.Number:
+                    return e.TryGetInt64(out long l) ? (object)l : e.GetDouble();
+                case JsonValueKind.True:
+                    return true;
+                case JsonValueKind.False:
+                    return false;
+                default:
+                    return null;
+            }
+        }
+    }
+}
