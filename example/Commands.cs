@@ -1,0 +1,128 @@
+// What a player does and sees, through the engine stand-in's Host: the start's commands, which
+// the tests use too.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Commands
+{
+    public const float FrameTime = 0.02f;
+
+    public static void Wait(float seconds)
+    {
+        for (int i = 0; i < Math.Round(seconds / FrameTime); i++) Host.Frame(FrameTime);
+    }
+
+    // Half a second of frames, then more while an answer from the network is awaited.
+    public static void Settle()
+    {
+        Wait(0.5f);
+        for (int i = 0; i < 500 && Host.Waiting; i++)
+        {
+            Thread.Sleep(10);
+            Host.Frame(FrameTime);
+        }
+    }
+
+    public static GameObject Find(string name)
+    {
+        foreach (GameObject go in Host.Objects) if (go.name == name && go.activeInHierarchy) return go;
+        return null;
+    }
+
+    // Presses the active, interactable Button or Toggle of that name, as a tap would.
+    public static bool Click(string name)
+    {
+        GameObject go = Find(name);
+        Button button = go == null ? null : go.GetComponent<Button>();
+        Toggle toggle = go == null ? null : go.GetComponent<Toggle>();
+        if (button != null && button.interactable) button.onClick.Invoke();
+        else if (toggle != null && toggle.interactable) toggle.isOn = !toggle.isOn;
+        else return false;
+        return true;
+    }
+
+    public static bool Type(string name, string text)
+    {
+        InputField field = Find(name) == null ? null : Find(name).GetComponent<InputField>();
+        if (field == null) return false;
+        field.text = text;
+        field.onEndEdit.Invoke(field.text);
+        return true;
+    }
+
+    public static bool Slide(string name, float value)
+    {
+        Slider slider = Find(name) == null ? null : Find(name).GetComponent<Slider>();
+        if (slider == null) return false;
+        slider.value = value;
+        return true;
+    }
+
+    // The Escape key, the back key, down for one frame.
+    public static void Back()
+    {
+        Host.KeyDown(KeyCode.Escape);
+        Host.Frame(FrameTime);
+    }
+
+    // The mouse goes down at the first world point, moves through the others a frame each, and
+    // goes up at the last.
+    public static void Drag(params Vector3[] points)
+    {
+        for (int i = 0; i < points.Length; i++)
+        {
+            Host.Mouse(Host.WorldToScreenPoint(points[i]), i == 0, false);
+            Host.Frame(FrameTime);
+        }
+        Host.Mouse(Host.WorldToScreenPoint(points[points.Length - 1]), false, true);
+        Host.Frame(FrameTime);
+    }
+
+    // The tiles on the board: those whose sprite is shown.
+    public static List<ObjectController> Tiles()
+    {
+        List<ObjectController> tiles = new List<ObjectController>();
+        foreach (GameObject go in Host.Objects)
+        {
+            ObjectController tile = go.GetComponent<ObjectController>();
+            if (tile != null && go.GetComponent<SpriteRenderer>().enabled) tiles.Add(tile);
+        }
+        return tiles;
+    }
+
+    static int shownUrls;
+
+    public static string Show()
+    {
+        StringBuilder s = new StringBuilder();
+        foreach (GameObject go in Host.Objects)
+        {
+            if (!go.activeInHierarchy) continue;
+            string n = go.name;
+            Text text = go.GetComponent<Text>();
+            Button button = go.GetComponent<Button>();
+            Toggle toggle = go.GetComponent<Toggle>();
+            InputField field = go.GetComponent<InputField>();
+            Slider slider = go.GetComponent<Slider>();
+            Animator animator = go.GetComponent<Animator>();
+            if (text != null) s.AppendLine("text " + n + ": " + text.text.Replace("\n", " "));
+            if (button != null) s.AppendLine("button " + n + (button.interactable ? "" : " (locked)"));
+            if (toggle != null) s.AppendLine("toggle " + n + ": " + (toggle.isOn ? "on" : "off") + (toggle.interactable ? "" : " (locked)"));
+            if (field != null) s.AppendLine("field " + n + ": " + field.text);
+            if (slider != null) s.AppendLine("slider " + n + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
+            if (animator != null) s.AppendLine("animator " + n + ": " + Host.Describe(animator));
+        }
+        foreach (ObjectController tile in Tiles())
+            s.AppendLine("tile " + (Helpers.ObjectType)tile.Mtype + " at " + tile.transform.position);
+        bool banner = AdMobBannerController.bannerView != null && AdMobBannerController.bannerView.IsShown;
+        s.AppendLine("banner: " + (banner ? "shown" : "hidden"));
+        for (; shownUrls < Host.OpenedUrls.Count; shownUrls++) s.AppendLine("opened " + Host.OpenedUrls[shownUrls]);
+        if (Host.QuitCalled) s.AppendLine("quit");
+        return s.ToString();
+    }
+}
