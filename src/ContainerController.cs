@@ -396,6 +396,7 @@ public class ContainerController : MonoBehaviour
         pauseButton.SetActive (false);
         pause = true;
         gameOverPanel.SetActive (true);
+        if (shareButton != null) shareButton.SetActive (true);
         gameOverAnimator.SetBool ("isHidden", false);
         gameOverScoreLabel.text = "" + scores;
         string userName = PlayerPrefs.HasKey ("username") ? PlayerPrefs.GetString ("username") : "Guest";
