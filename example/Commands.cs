@@ -110,7 +110,7 @@ public static class Commands
             InputField field = go.GetComponent<InputField>();
             Slider slider = go.GetComponent<Slider>();
             Animator animator = go.GetComponent<Animator>();
-            if (text != null) s.AppendLine("text " + n + ": " + text.text.Replace("\n", " "));
+            if (text != null) s.AppendLine("text " + n + ": " + (text.text ?? "").Replace("\n", " "));
             if (button != null) s.AppendLine("button " + n + (button.interactable ? "" : " (locked)"));
             if (toggle != null) s.AppendLine("toggle " + n + ": " + (toggle.isOn ? "on" : "off") + (toggle.interactable ? "" : " (locked)"));
             if (field != null) s.AppendLine("field " + n + ": " + field.text);
