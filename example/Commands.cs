@@ -17,15 +17,18 @@ public static class Commands
         for (int i = 0; i < Math.Round(seconds / FrameTime); i++) Host.Frame(FrameTime);
     }
 
-    // Half a second of frames, then more while an answer from the network is awaited.
+    // Half a second of frames; where an answer from the network is awaited, frames until it is
+    // in, then half a second more.
     public static void Settle()
     {
         Wait(0.5f);
+        if (!Host.Waiting) return;
         for (int i = 0; i < 500 && Host.Waiting; i++)
         {
             Thread.Sleep(10);
             Host.Frame(FrameTime);
         }
+        Wait(0.5f);
     }
 
     public static GameObject Find(string name)
@@ -110,7 +113,8 @@ public static class Commands
             InputField field = go.GetComponent<InputField>();
             Slider slider = go.GetComponent<Slider>();
             Animator animator = go.GetComponent<Animator>();
-            if (text != null) s.AppendLine("text " + n + ": " + (text.text ?? "").Replace("\n", " "));
+            string path = go.transform.parent == null ? n : go.transform.parent.name + "/" + n;
+            if (text != null) s.AppendLine("text " + path + ": " + (text.text ?? "").Replace("\n", " "));
             if (button != null) s.AppendLine("button " + n + (button.interactable ? "" : " (locked)"));
             if (toggle != null) s.AppendLine("toggle " + n + ": " + (toggle.isOn ? "on" : "off") + (toggle.interactable ? "" : " (locked)"));
             if (field != null) s.AppendLine("field " + n + ": " + field.text);

@@ -95,7 +95,7 @@ namespace UnityEngine
 
         internal static bool Waiting
         {
-            get { return routines.Exists(r => r.waitingFor is WWW www && !www.isDone); }
+            get { return routines.Exists(r => r.waitingFor is WWW); }
         }
 
         static void EndOfFrame()

@@ -65,7 +65,7 @@ namespace UnityEngine
             return string.Join(" ", parts);
         }
 
-        // True while a coroutine waits for a WWW request that has not finished.
+        // True while a coroutine waits for a WWW request, until it has gone on past the answer.
         public static bool Waiting { get { return Engine.Waiting; } }
 
         // Destroys every object, kept ones too, and clears the time, input and what was recorded.
