@@ -58,6 +58,13 @@ public static class Scenes
         return toggle;
     }
 
+    static GameObject Label(string name, GameObject parent, string text)
+    {
+        GameObject go = Make(name, parent, typeof(Text));
+        go.GetComponent<Text>().text = text;
+        return go;
+    }
+
     static GameObject Sprited(string name, GameObject parent)
     {
         GameObject go = Make(name, parent, typeof(SpriteRenderer));
@@ -179,7 +186,8 @@ public static class Scenes
         ButtonTo("homeButton", cc.gameOverPanel, cc.GameOver, all);
         cc.gameOverScoreLabel = Make("gameOverScoreLabel", cc.gameOverPanel, typeof(Text)).GetComponent<Text>();
         cc.gameOverNameLabel = Make("gameOverNameLabel", cc.gameOverPanel, typeof(Text)).GetComponent<Text>();
-        cc.newHighScorelabel = Make("newHighScorelabel", cc.gameOverPanel);
+        cc.newHighScorelabel = Label("newHighScorelabel", cc.gameOverPanel, "New High Score!");
+        cc.noMoreMovesLabel = Label("noMoreMovesLabel", null, "No More Moves");
 
         cc.tutorialPnael = Make("tutorialPnael", null);
         cc.tutorials = Make("tutorials", cc.tutorialPnael, typeof(TutorialManager)).GetComponent<TutorialManager>();
