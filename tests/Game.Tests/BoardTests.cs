@@ -110,6 +110,17 @@ public class BoardTests : GameTest
     }
 
     [Fact]
+    public void FacebookKeepsAStoredScoreThatIsNotLower()
+    {
+        FacebookGraph.AddPlayer(FacebookGraph.PlayerId, FacebookGraph.PlayerName, 60);
+        Helpers.UpdateScoresWith(50, Helpers.GameMode.TimeMode);
+        LogIn();
+        Open("facebook");
+        Assert.Equal(60, FacebookGraph.scores[FacebookGraph.PlayerId]);
+        Assert.Equal("1 Sam(you) 60", Row(1));
+    }
+
+    [Fact]
     public void FacebookBoardShowsThePlayerLastWhenNotAmongTheScores()
     {
         FacebookGraph.AddPlayer("2", "Kim Lee", 80);
