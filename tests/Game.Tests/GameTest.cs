@@ -64,6 +64,8 @@ public abstract class GameTest : IDisposable
 
     protected static bool Shown(string name) { return Find(name) != null; }
 
+    protected static bool Hidden(string name) { return Find(name).GetComponent<Animator>().GetBool("isHidden"); }
+
     protected static bool Locked(string name) { return !Find(name).GetComponent<Button>().interactable; }
 
     protected static bool Banner { get { return AdMobBannerController.bannerView.IsShown; } }

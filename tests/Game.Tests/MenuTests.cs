@@ -8,8 +8,6 @@ public class MenuTests : GameTest
 
     static AudioSource Sound(string name) { return GameObject.Find(name).audio; }
 
-    static bool Hidden(string name) { return Find(name).GetComponent<Animator>().GetBool("isHidden"); }
-
     [Fact]
     public void MenuStartShowsTheSavedSettingsAndPlaysTheMusic()
     {

@@ -8,8 +8,6 @@ using Xunit;
 
 public class PlayTests : GameTest
 {
-    static bool Hidden(string name) { return Find(name).GetComponent<Animator>().GetBool("isHidden"); }
-
     static Color Background { get { return Find("backgroundSprite").GetComponent<SpriteRenderer>().color; } }
 
     // The first two neighbouring tiles of one kind.
