@@ -37,12 +37,17 @@ public static class Commands
         return null;
     }
 
+    static T Get<T>(string name) where T : Component
+    {
+        GameObject go = Find(name);
+        return go == null ? null : go.GetComponent<T>();
+    }
+
     // Presses the active, interactable Button or Toggle of that name, as a tap would.
     public static bool Click(string name)
     {
-        GameObject go = Find(name);
-        Button button = go == null ? null : go.GetComponent<Button>();
-        Toggle toggle = go == null ? null : go.GetComponent<Toggle>();
+        Button button = Get<Button>(name);
+        Toggle toggle = Get<Toggle>(name);
         if (button != null && button.interactable) button.onClick.Invoke();
         else if (toggle != null && toggle.interactable) toggle.isOn = !toggle.isOn;
         else return false;
@@ -51,7 +56,7 @@ public static class Commands
 
     public static bool Type(string name, string text)
     {
-        InputField field = Find(name) == null ? null : Find(name).GetComponent<InputField>();
+        InputField field = Get<InputField>(name);
         if (field == null) return false;
         field.text = text;
         field.onEndEdit.Invoke(field.text);
@@ -60,7 +65,7 @@ public static class Commands
 
     public static bool Slide(string name, float value)
     {
-        Slider slider = Find(name) == null ? null : Find(name).GetComponent<Slider>();
+        Slider slider = Get<Slider>(name);
         if (slider == null) return false;
         slider.value = value;
         return true;
