@@ -136,7 +136,7 @@ internal static class FacebookGraph
 
 namespace Facebook
 {
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET, POST }
 }
 
 namespace Facebook.MiniJSON

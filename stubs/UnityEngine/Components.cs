@@ -55,8 +55,8 @@ namespace UnityEngine
     // Once played, it reports stopped after its duration of game time.
     public class ParticleSystem : Component
     {
+        const float duration = 1;
         public Color startColor;
-        public float duration = 1;
         bool playing;
         float playedAt;
 
