@@ -17,18 +17,18 @@ public static class Commands
         for (int i = 0; i < Math.Round(seconds / FrameTime); i++) Host.Frame(FrameTime);
     }
 
-    // Half a second of frames; where an answer from the network is awaited, frames until it is
-    // in, then half a second more.
+    // 0.4 s of frames, enough for falling tiles to land and short enough for two back presses to
+    // quit; where an answer from the network is awaited, frames until it is in, then 0.4 s more.
     public static void Settle()
     {
-        Wait(0.5f);
+        Wait(0.4f);
         if (!Host.Waiting) return;
         for (int i = 0; i < 500 && Host.Waiting; i++)
         {
             Thread.Sleep(10);
             Host.Frame(FrameTime);
         }
-        Wait(0.5f);
+        Wait(0.4f);
     }
 
     public static GameObject Find(string name)

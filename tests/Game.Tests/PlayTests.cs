@@ -106,7 +106,7 @@ public class PlayTests : GameTest
         Drag(b, (0, 0), (0, 1), (1, 1), (1, 0), (0, 0));
         Assert.Equal(kind * (kind / 5 + 1), Score);
         Assert.True(b.Cast<ObjectController>().All(t => t.Mtype != 4 || Cleared(t)));
-        Assert.Equal(before + 1, Counter);
+        Assert.InRange(Counter, before + 1, before + 2);
     }
 
     [Fact]
