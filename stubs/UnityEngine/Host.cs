@@ -26,8 +26,15 @@ namespace UnityEngine
             finally { Input.EndFrame(); }
         }
 
-        // The key is down (and held) for the next frame.
-        public static void KeyDown(KeyCode key) { Input.keysDown.Add(key); }
+        // The key goes down in the next frame (and is held in it).
+        public static void KeyDown(KeyCode key)
+        {
+            Input.keysDown.Add(key);
+            Input.keysHeld.Add(key);
+        }
+
+        // The key is held, not newly down, in the next frame.
+        public static void KeyHeld(KeyCode key) { Input.keysHeld.Add(key); }
 
         // The mouse position in screen pixels for the next frame, and whether the left button goes
         // down or up in it.

@@ -90,18 +90,20 @@ namespace UnityEngine
     public static class Input
     {
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
         internal static bool mouseDown, mouseUp;
         public static Vector3 mousePosition { get; internal set; }
         public static int touchCount { get { return 0; } }
         public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException(nameof(index)); }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
+        public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
 
         internal static void EndFrame()
         {
             keysDown.Clear();
+            keysHeld.Clear();
             mouseDown = mouseUp = false;
         }
     }
