@@ -785,18 +785,16 @@ public class ScoreBoardController : MonoBehaviour
         {
             ranksRows[i].SetActive(hasData);
         }
-        int count = 1;
-        ranksRows[0].SetActive(false);
+        int count = 0;
         int currentUserId = PlayerPrefs.HasKey("user_id_key") ? PlayerPrefs.GetInt("user_id_key") : -1;
         bool showedSelfRow = false;
 
         foreach (string key in data.Keys)
         {
-            // Row 0 is skipped (count starts at 1, and row 0 is hidden above). Once the rows run
-            // out and the player has not been seen, count is stepped back, so each further entry
-            // overwrites the last row until the player's entry lands there. For example, with 12
-            // rows, entries 1 to 11 fill rows 1 to 11, and entries from the 12th on all rewrite
-            // row 11.
+            // Once the rows run out and the player has not been seen, count is stepped back, so
+            // each further entry overwrites the last row until the player's entry lands there. For
+            // example, with 11 rows, entries 1 to 11 fill rows 0 to 10, and entries from the 12th
+            // on all rewrite row 10.
             if (count >= ranksRows.Count)
             {
                 if (showedSelfRow)

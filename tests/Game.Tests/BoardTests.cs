@@ -76,11 +76,11 @@ public class BoardTests : GameTest
         Assert.Equal("Global", TextOf("ModeLabel"));
         Assert.Equal(2, PlayerPrefs.GetInt("user_id_key"));
         Assert.Equal(0, PlayerPrefs.GetInt("updateHighScoreRequire"));
-        Assert.Equal("1 Ann(you) 40", Row(2));
-        Assert.Equal("-- -- --", Row(3));
+        Assert.Equal("1 Ann(you) 40", Row(1));
+        Assert.Equal("-- -- --", Row(2));
         Click("row2Right");
-        Assert.Equal("1 Old 900", Row(2));
-        Assert.Equal("2 Ann(you) 40", Row(3));
+        Assert.Equal("1 Old 900", Row(1));
+        Assert.Equal("2 Ann(you) 40", Row(2));
         Click("row1Right");
         Assert.StartsWith("No Scores Available", TextOf("logMessage"));
 
