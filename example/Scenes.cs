@@ -188,6 +188,7 @@ public static class Scenes
         cc.gameOverNameLabel = Make("gameOverNameLabel", cc.gameOverPanel, typeof(Text)).GetComponent<Text>();
         cc.newHighScorelabel = Label("newHighScorelabel", cc.gameOverPanel, "New High Score!");
         cc.noMoreMovesLabel = Label("noMoreMovesLabel", null, "No More Moves");
+        cc.noMoreMovesLabel.SetActive(false);
 
         cc.tutorialPnael = Make("tutorialPnael", null);
         cc.tutorials = Make("tutorials", cc.tutorialPnael, typeof(TutorialManager)).GetComponent<TutorialManager>();

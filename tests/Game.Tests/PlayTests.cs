@@ -33,7 +33,7 @@ public class PlayTests : GameTest
         Click("playButtonObject");
         Click("timerButton");
         Assert.True(Shown("WelcomeObject"));
-        Assert.False(Shown("pauseButton"));
+        Assert.False(Shown("pauseButton") || Shown("noMoreMovesLabel"));
         Click("SkipTutorialButton");
         Assert.False(Shown("tutorialPnael"));
         Assert.True(Shown("pauseButton"));
