@@ -31,15 +31,9 @@ public static class Commands
         Wait(0.4f);
     }
 
-    public static GameObject Find(string name)
-    {
-        foreach (GameObject go in Host.Objects) if (go.name == name && go.activeInHierarchy) return go;
-        return null;
-    }
-
     static T Get<T>(string name) where T : Component
     {
-        GameObject go = Find(name);
+        GameObject go = GameObject.Find(name);
         return go == null ? null : go.GetComponent<T>();
     }
 

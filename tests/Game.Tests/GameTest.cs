@@ -58,7 +58,7 @@ public abstract class GameTest : IDisposable
         Commands.Settle();
     }
 
-    protected static GameObject Find(string name) { return Commands.Find(name); }
+    protected static GameObject Find(string name) { return GameObject.Find(name); }
 
     protected static string TextOf(string name) { return Find(name).GetComponent<Text>().text; }
 
