@@ -407,7 +407,7 @@ public class ScoreBoardController : MonoBehaviour
 
         // Once permissions are confirmed, the stored timer score at rank 1 is sent to Facebook.
         // Element 2 of that record is parsed as an int score.
-        if (VerifyPermissions(result.Text))
+        if (result.Error == null && VerifyPermissions(result.Text))
         {
             facebookUpdateRequire = true;
             List<string> data = Helpers.GetScoreOf(1, Helpers.GameMode.TimeMode);
@@ -486,7 +486,11 @@ public class ScoreBoardController : MonoBehaviour
 
         foreach (string key in dict.Keys)
         {
-            List<object> data = (List<object>)dict[key];
+            List<object> data = dict[key] as List<object>;
+            if (data == null)
+            {
+                continue;
+            }
             foreach (object row in data)
             {
 
@@ -595,7 +599,11 @@ public class ScoreBoardController : MonoBehaviour
             string name = null;
             foreach (string key in dict.Keys)
             {
-                List<object> data = (List<object>)dict[key];
+                List<object> data = dict[key] as List<object>;
+                if (data == null)
+                {
+                    continue;
+                }
                 foreach (object row in data)
                 {
                     Dictionary<string, object> JsonData = (Dictionary<string, object>)row;

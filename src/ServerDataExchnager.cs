@@ -38,7 +38,9 @@ public class ServerDataExchnager : MonoBehaviour {
 		int high=-1;
 
 		foreach (string key in dict.Keys) {
-			List<object> list = (List<object>) dict[key];
+			List<object> list = dict[key] as List<object>;
+			if (list == null)
+				continue;
 			foreach(object lst in list){
 				Dictionary<string, object> dict2 = (Dictionary<string, object>) lst;
 

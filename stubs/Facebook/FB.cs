@@ -52,19 +52,19 @@ public static class FB
     {
         string[] path = query.Split('?')[0].Trim('/').Split('/');
         bool me = path[0] == "me";
-        if (path.Length != 2 || (me && !IsLoggedIn))
+        if (path.Length != 2 || (me && !IsLoggedIn) || FacebookGraph.Unreachable)
             Fail(callback);
         else if (me && path[1] == "permissions" && method == HttpMethod.GET)
             Answer(callback, new { data = FacebookGraph.granted.Select(p => new { permission = p, status = "granted" }) });
         else if (me && path[1] == "scores" && method == HttpMethod.GET)
-            Answer(callback, new { data = FacebookGraph.Scores(UserId) });
+            Answer(callback, FacebookGraph.Page(FacebookGraph.Scores(UserId)));
         else if (me && path[1] == "scores" && method == HttpMethod.POST && formData != null && int.TryParse(formData["score"], out int score))
         {
             FacebookGraph.scores[UserId] = score;
             Answer(callback, new { success = true });
         }
         else if (!me && path[1] == "scores" && method == HttpMethod.GET)
-            Answer(callback, new { data = FacebookGraph.Scores(null) });
+            Answer(callback, FacebookGraph.Page(FacebookGraph.Scores(null)));
         else
             Fail(callback);
     }
@@ -98,9 +98,11 @@ public static class FB
 }
 
 // The in-memory graph behind the stand-in: its one player, the scores stored, the posts made.
-// Friends, other players' scores and declined permissions are set only by a test's own call.
+// Friends, other players' scores, declined permissions and a dropped connection (every graph
+// request then fails) are set only by a test's own call.
 internal static class FacebookGraph
 {
+    internal static bool Unreachable;
     internal const string PlayerId = "1000001";
     internal const string PlayerName = "Sam Player";
     internal static readonly Dictionary<string, string> names = new Dictionary<string, string> { { PlayerId, PlayerName } };
@@ -124,6 +126,13 @@ internal static class FacebookGraph
         Posts.Clear();
         Friends.Clear();
         Declined.Clear();
+        Unreachable = false;
+    }
+
+    // A list answer as the graph sends it: the rows, and the cursors of the page, which holds them all.
+    internal static object Page(IEnumerable<object> rows)
+    {
+        return new { data = rows, paging = new { cursors = new { before = "0", after = "" + rows.Count() } } };
     }
 
     // The stored scores of one player, or of all, highest first.

@@ -140,6 +140,12 @@ public class BoardTests : GameTest
         Assert.False(FB.IsLoggedIn);
         Assert.StartsWith("Failed to connect with facebook.", TextOf("logMessage"));
         Assert.True(Shown("fbLogButton"));
+        FacebookGraph.Declined.Clear();
+        LogIn();
+        FacebookGraph.Unreachable = true;
+        Open("facebook");
+        Assert.False(FB.IsLoggedIn);
+        Assert.StartsWith("Failed to connect with facebook.", TextOf("logMessage"));
     }
 
     [Fact]
