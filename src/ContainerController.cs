@@ -501,7 +501,9 @@ public class ContainerController : MonoBehaviour
 
     void BackButtonPressed ()
     {
-        clickSound.click ();
+        if (clickSound != null) {
+            clickSound.click ();
+        }
         // During the tutorial this loads the main menu, and the code below still runs in the same
         // frame.
         if (isTutorial) {
@@ -629,7 +631,7 @@ public class ContainerController : MonoBehaviour
         bool mouseDown = isTouchDevice ? (
             (Input.touchCount > 0 && Input.GetTouch (0).phase == TouchPhase.Began)) : Input.GetMouseButtonDown (0);
         bool mouseUp = isTouchDevice ? (
-            (Input.touchCount > 0 && Input.GetTouch (0).phase == TouchPhase.Ended)) : Input.GetMouseButtonUp (0);
+            (Input.touchCount > 0 && (Input.GetTouch (0).phase == TouchPhase.Ended || Input.GetTouch (0).phase == TouchPhase.Canceled))) : Input.GetMouseButtonUp (0);
 
         if (mouseUp || mouseDown) {
             Debug.Log ("Down: " + mouseDown + " UP: " + mouseUp);

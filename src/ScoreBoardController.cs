@@ -591,6 +591,10 @@ public class ScoreBoardController : MonoBehaviour
     /// </summary>
     private void APICallbackUserScore(FBResult result)
     {
+        if (!loaded)
+        {
+            return;
+        }
         if (result.Error == null)
         {
             Debug.Log(result.Text);
@@ -664,7 +668,8 @@ public class ScoreBoardController : MonoBehaviour
     }
 
     /// <summary>
-    /// A login listener is added each time this runs.
+    /// The login listener is added each time this runs, after any earlier one is removed, so one
+    /// tap starts one login.
     /// </summary>
     private void LoginToFBMenu()
     {
@@ -675,6 +680,7 @@ public class ScoreBoardController : MonoBehaviour
         logMessage.GetComponent<Text>().text = "You are Not Connected with facebook.";
         logMessage.SetActive(true);
         fbLogButton.SetActive(true);
+        fbLogButton.GetComponent<Button>().onClick.RemoveListener(LoginToFB);
         fbLogButton.GetComponent<Button>().onClick.AddListener(LoginToFB);
     }
 
@@ -708,6 +714,7 @@ public class ScoreBoardController : MonoBehaviour
             logMessage.GetComponent<Text>().text = "Failed to connect with facebook.\nYou need to login to facebook and confirm all permissions to get connected";
             logMessage.SetActive(true);
             fbLogButton.SetActive(true);
+            fbLogButton.GetComponent<Button>().onClick.RemoveListener(LoginToFB);
             fbLogButton.GetComponent<Button>().onClick.AddListener(LoginToFB);
         }
     }

@@ -123,7 +123,7 @@ public class UIManager : MonoBehaviour {
 		Debug.Log ("Settings: " + settingsPanel.GetBool ("isHidden"));
 		Debug.Log ("Scores: " + scoresOptions.GetBool ("isHidden"));
 		Debug.Log ("Play: " + playOptions.GetBool ("isHidden"));
-		Debug.Log ("Footer: " + settingsPanel.GetBool ("aboutOn")); 
+		Debug.Log ("Footer: " + footer.GetBool ("aboutOn")); 
 		// An open about panel takes the back press alone and clears the quit state.
 		if (footer.GetBool ("aboutOn")) {
 			toggleAbout();

@@ -79,7 +79,7 @@ namespace UnityEngine
 
     public enum KeyCode { Escape }
 
-    public enum TouchPhase { Began, Ended }
+    public enum TouchPhase { Began, Ended, Canceled }
 
     public struct Touch
     {

@@ -15,6 +15,7 @@ namespace UnityEngine.Events
         readonly List<TAction> persistent = new List<TAction>();
         readonly List<TAction> runtime = new List<TAction>();
         public void AddListener(TAction call) { (Engine.building ? persistent : runtime).Add(call); }
+        public void RemoveListener(TAction call) { runtime.Remove(call); }
         public void RemoveAllListeners() { runtime.Clear(); }
         internal List<TAction> Calls() { List<TAction> all = new List<TAction>(persistent); all.AddRange(runtime); return all; }
     }
