@@ -23,7 +23,7 @@ public static class Scenes
     // The objects that the first scene creates and that live across scene loads.
     public static void CreateKeptObjects(string serverAddress)
     {
-        Make("DataManager", null, typeof(GloblaDataManager)).GetComponent<GloblaDataManager>().serverAddress = serverAddress;
+        Make("DataManager", null, typeof(GlobalDataManager)).GetComponent<GlobalDataManager>().serverAddress = serverAddress;
         Make("click_sound", null, typeof(ClickSound), typeof(AudioSource));
         Make("background_music", null, typeof(BackgroundMusic), typeof(AudioSource));
     }

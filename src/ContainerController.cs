@@ -438,14 +438,14 @@ public class ContainerController : MonoBehaviour
         }
         GameObject serverConnector = GameObject.Find ("DataManager");
         if (serverConnector != null) {
-            GloblaDataManager manager = serverConnector.GetComponent<GloblaDataManager> ();
+            GlobalDataManager manager = serverConnector.GetComponent<GlobalDataManager> ();
             if (manager != null) {
                 manager.UploadData (userId, userName, scores, quality, mode, myResult);
             }
         }
 
         if ((int)type == 0 && FB.IsInitialized && FB.IsLoggedIn) {
-            ServerDataExchnager.UploadFacebook (scores);
+            ServerDataExchanger.UploadFacebook (scores);
         }
     }
 

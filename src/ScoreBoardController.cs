@@ -56,7 +56,7 @@ public class ScoreBoardController : MonoBehaviour
 
     private Dictionary<string, object> GlobalTimerAllData;
     private Dictionary<string, object> GlobalTimerWeekData;
-    private GloblaDataManager DataManager;
+    private GlobalDataManager DataManager;
     private bool invitationInProgress = false;
 
     void Awake()
@@ -146,7 +146,7 @@ public class ScoreBoardController : MonoBehaviour
             GameObject DM = GameObject.Find("DataManager");
             if (DM != null)
             {
-                DataManager = DM.GetComponent<GloblaDataManager>();
+                DataManager = DM.GetComponent<GlobalDataManager>();
                 if (DM != null)
                 {
                     string[] details = null;
@@ -411,11 +411,11 @@ public class ScoreBoardController : MonoBehaviour
         {
             facebookUpdateRequire = true;
             List<string> data = Helpers.GetScoreOf(1, Helpers.GameMode.TimeMode);
-            ServerDataExchnager.isFb = false;
+            ServerDataExchanger.isFb = false;
             if(data != null)
             {
                 string time = data[2];
-                ServerDataExchnager.UploadFacebook(int.Parse(time));
+                ServerDataExchanger.UploadFacebook(int.Parse(time));
             }
         }
         else
@@ -1027,7 +1027,7 @@ public class ScoreBoardController : MonoBehaviour
         }
         // The flag is cleared before the request, so the friends' score query is sent once for
         // each successful permission check in OnLoggedIn.
-        if (facebookUpdateRequire && !ServerDataExchnager.isFb)
+        if (facebookUpdateRequire && !ServerDataExchanger.isFb)
         {
             facebookUpdateRequire = false;
             invitationButton.GetComponent<Button>().interactable = true;

@@ -1,4 +1,4 @@
-// Stand-in for the game's global score server: answers the two requests that GloblaDataManager
+// Stand-in for the game's global score server: answers the two requests that GlobalDataManager
 // makes, computed from what it was sent and kept in memory. Listens on 127.0.0.1 only.
 //   POST /upload  form id, name, score, quality, mode (Timer|Moves) -> {"id":"N"} (-1 gets a new id)
 //   GET  /scores?mode=Timer|Moves&period=all|week -> {"1":{"rank":"1","name":..,"id":..,"score":..},..}

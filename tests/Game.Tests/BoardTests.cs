@@ -65,7 +65,7 @@ public class BoardTests : GameTest
     {
         StartServer();
         server.Clock = () => DateTime.UtcNow.AddDays(-8);
-        string address = Find("DataManager").GetComponent<GloblaDataManager>().serverAddress;
+        string address = Find("DataManager").GetComponent<GlobalDataManager>().serverAddress;
         FormUrlEncodedContent old = new FormUrlEncodedContent(new Dictionary<string, string> { { "id", "-1" }, { "name", "Old Timer" }, { "score", "900" }, { "quality", "High" }, { "mode", "Timer" } });
         (await new HttpClient().PostAsync(address + "upload", old)).EnsureSuccessStatusCode();
         server.Clock = () => DateTime.UtcNow;
@@ -84,7 +84,7 @@ public class BoardTests : GameTest
         Click("row1Right");
         Assert.StartsWith("No Scores Available", TextOf("logMessage"));
 
-        Find("DataManager").GetComponent<GloblaDataManager>().serverAddress = "";
+        Find("DataManager").GetComponent<GlobalDataManager>().serverAddress = "";
         Back();
         Open("global");
         Assert.StartsWith("No Scores Available", TextOf("logMessage"));

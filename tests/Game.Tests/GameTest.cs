@@ -37,7 +37,7 @@ public abstract class GameTest : IDisposable
         probe.Stop();
         server = new ScoreServer(port);
         server.Start();
-        GameObject.Find("DataManager").GetComponent<GloblaDataManager>().serverAddress = "http://127.0.0.1:" + port + "/";
+        GameObject.Find("DataManager").GetComponent<GlobalDataManager>().serverAddress = "http://127.0.0.1:" + port + "/";
     }
 
     protected static void Load(string scene)

@@ -166,7 +166,7 @@ public class PlayTests : GameTest
         Commands.Settle();
         Assert.Equal(1, PlayerPrefs.GetInt("user_id_key"));
         Assert.Equal(0, PlayerPrefs.GetInt("updateHighScoreRequire"));
-        string board = await new HttpClient().GetStringAsync(Find("DataManager").GetComponent<GloblaDataManager>().serverAddress + "scores?mode=Timer&period=all");
+        string board = await new HttpClient().GetStringAsync(Find("DataManager").GetComponent<GlobalDataManager>().serverAddress + "scores?mode=Timer&period=all");
         Assert.Contains("\"score\":\"" + Score + "\"", board);
     }
 

@@ -9,7 +9,7 @@ using UnityEngine;
 /// server's address, ending in '/'. POST upload sends a score and answers {"id":"N"}; GET scores
 /// answers one board as a JSON object of rows {"rank","name","id","score"}.
 /// </summary>
-public class GloblaDataManager : MonoBehaviour
+public class GlobalDataManager : MonoBehaviour
 {
     public string serverAddress;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using MiniJSON;
 using System.Collections.Generic;
 
-public class ServerDataExchnager : MonoBehaviour {
+public class ServerDataExchanger : MonoBehaviour {
     /// <summary>
     /// Stays true while a score request is in flight and is cleared on every ending path.
     /// </summary>
