@@ -199,9 +199,7 @@ public class ContainerController : MonoBehaviour
             ScoreBoardController.mode = "timer";
         }
 
-        // Casting type to 0 stands for timer mode here, as in SetGame where 0 gets the 60 second
-        // clock.
-        if (FB.IsInitialized && FB.IsLoggedIn && (int)type == 0) {
+        if (FB.IsInitialized && FB.IsLoggedIn && type == Helpers.GameMode.TimeMode) {
             ScoreBoardController.source = "facebook";
         } else if (newHighScorelabel.activeSelf) {
             ScoreBoardController.source = "local";
@@ -262,7 +260,7 @@ public class ContainerController : MonoBehaviour
         moves = 0;
         // Timer mode starts with 60 seconds and moves mode with 40 moves. Update uses the same
         // caps to pick the background colour.
-        if ((int)type == 0) {
+        if (type == Helpers.GameMode.TimeMode) {
             time = 60f;
         } else {
             moves = 40;
@@ -429,7 +427,7 @@ public class ContainerController : MonoBehaviour
             string[] serverData = { (userId + ""), userName, ("" + scores), quality, mode };
     
             PlayerPrefs.SetInt ("updateHighScoreRequire", 1);
-            if ((int)type == 0) {
+            if (type == Helpers.GameMode.TimeMode) {
                 PlayerPrefsX.SetStringArray ("updateHighScoreTimerData", serverData);
             } else {
                 PlayerPrefsX.SetStringArray ("updateHighScoreMovesData", serverData);
@@ -444,7 +442,7 @@ public class ContainerController : MonoBehaviour
             }
         }
 
-        if ((int)type == 0 && FB.IsInitialized && FB.IsLoggedIn) {
+        if (type == Helpers.GameMode.TimeMode && FB.IsInitialized && FB.IsLoggedIn) {
             ServerDataExchanger.UploadFacebook (scores);
         }
     }
@@ -476,7 +474,7 @@ public class ContainerController : MonoBehaviour
             );
             // Hiding the label in timer mode makes ScoreBoard open the global board instead of the
             // local one when not on the Facebook path.
-            if ((int)type == 0) {
+            if (type == Helpers.GameMode.TimeMode) {
                 newHighScorelabel.SetActive (false);
             }
 
@@ -569,7 +567,7 @@ public class ContainerController : MonoBehaviour
             return;
         }
 
-        if(!gameOverInProgress && !swapping && (int)type == 0) {
+        if(!gameOverInProgress && !swapping && type == Helpers.GameMode.TimeMode) {
             time -= Time.deltaTime;
         }
 
@@ -582,7 +580,7 @@ public class ContainerController : MonoBehaviour
         }
 
         // Setting Texts
-        if ((int)type == 0) {
+        if (type == Helpers.GameMode.TimeMode) {
             modeString = "Time: " + (int)time;
         } else {
             modeString = "Moves: " + moves;
@@ -601,7 +599,7 @@ public class ContainerController : MonoBehaviour
         } else {
             int timeState = 0;
             int maxCap = 0;
-            if ((int)type == 0) {
+            if (type == Helpers.GameMode.TimeMode) {
                 timeState = (int)time;
                 maxCap = 60;
             } else {
@@ -781,7 +779,7 @@ public class ContainerController : MonoBehaviour
         // extraObjects is only set once the path returns to its first cell, so this bonus (2 more
         // seconds or 1 more move) is given only for a closed loop.
         if (extraObjects != null) {
-            if ((int)type == 0) {
+            if (type == Helpers.GameMode.TimeMode) {
                 time += 2;
             } else {
                 moves++;

@@ -7,7 +7,6 @@ using UnityEngine;
 /// </summary>
 public static class Helpers
 {
-    // TimeMode must stay 0: the game reads (int)type == 0 as timer mode.
     public enum GameMode { TimeMode, MovesMode }
 
     // Five kinds; ObjectController keeps each selected sprite five slots after its normal one.
