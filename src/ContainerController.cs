@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using UnityEngine.SocialPlatforms;
 using Facebook;
-using Facebook.MiniJSON;
 public class ContainerController : MonoBehaviour
 {
     // Animation

@@ -147,9 +147,3 @@ namespace Facebook
 {
     public enum HttpMethod { GET, POST }
 }
-
-namespace Facebook.MiniJSON
-{
-    // The SDK's copy of MiniJSON; the game imports the namespace and calls nothing in it.
-    internal static class Namespace { }
-}

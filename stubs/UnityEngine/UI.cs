@@ -1,5 +1,5 @@
 // Stand-in for Unity 4.6's UI (UnityEngine.UI) and UnityEngine.Events: plain state and events;
-// nothing is drawn. UnityEngine.SocialPlatforms is only imported by the game, so it is empty here.
+// nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -99,9 +99,4 @@ namespace UnityEngine.UI
             }
         }
     }
-}
-
-namespace UnityEngine.SocialPlatforms
-{
-    internal static class Namespace { }
 }
