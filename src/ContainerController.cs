@@ -165,7 +165,7 @@ public class ContainerController : MonoBehaviour
 
         // The tutorial runs unless it has been stored as finished (key set to 0), or always when
         // only the tutorial was requested.
-        isTutorial = PlayerPrefs.HasKey ("gamePlayTutorialKey") ? (PlayerPrefs.GetInt ("gamePlayTutorialKey") == 1 ? true : false) : true;
+        isTutorial = PlayerPrefs.HasKey ("gamePlayTutorialKey") ? PlayerPrefs.GetInt ("gamePlayTutorialKey") == 1 : true;
         isTutorial = isTutorial || isOnlyTutorial;
         if (isTutorial) {
             SetupTutorial ();
@@ -662,7 +662,7 @@ public class ContainerController : MonoBehaviour
                 }
             }
             selectedPowerObject.GetComponent<SpriteRenderer> ().color = selecteProtype.GetComponent<ObjectController> ().getColor ();
-            float ratio = ((float)selecedObjectCount) / ((float)allOfThisTypeCount);
+            float ratio = (float)selecedObjectCount / allOfThisTypeCount;
             Helpers.ResizeGameObjectTo (selectedPowerObject, screenSize.x * ratio, screenSize.y * powerObjectHeight);
         } else {
             // With no selection the bar shrinks to 75% of its width each frame, so it decays
@@ -689,15 +689,13 @@ public class ContainerController : MonoBehaviour
                 Vector3 tPos = new Vector3 (animObj.realWorldTargetPosition.x, animObj.realWorldTargetPosition.y);
                 GameObject obj = grid [indx.x] [indx.y];
 
-                float frLocked = Time.deltaTime;
-                frLocked *= 15;
                 if (Vector3.Distance (obj.transform.position, tPos) < MINIMUM_DISTANCE) {
                     obj.transform.position = tPos;
                     objectsToBeAnimate.RemoveAt (i);
                     i--;
                     totalAnimation--;
                 } else {
-                    obj.transform.position = Vector3.Lerp (obj.transform.position, tPos, frLocked);
+                    obj.transform.position = Vector3.Lerp (obj.transform.position, tPos, Time.deltaTime * 15);
                 }
             }
         }

@@ -7,8 +7,6 @@ public class SettingPanelController : MonoBehaviour {
 	public void toggle(int status)
 	{
 		// Any non-zero status shows the button, and 0 hides it.
-		bool b= status==0?false:true;
-		
-		settingsbutton.SetActive(b);
+		settingsbutton.SetActive(status != 0);
 	}
 }

@@ -78,7 +78,7 @@ public class UIManager : MonoBehaviour {
 		}
 
 		if (PlayerPrefs.HasKey("mute")) {
-			bool isMute = PlayerPrefs.GetInt("mute") == 1? true : false;
+			bool isMute = PlayerPrefs.GetInt("mute") == 1;
 			volumeToggle.isOn = isMute;
 			clickSound.audio.mute = isMute;
 			music.audio.mute = isMute;
