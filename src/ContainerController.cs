@@ -121,14 +121,14 @@ public class ContainerController : MonoBehaviour
         if (PlayerPrefs.HasKey ("mute") && PlayerPrefs.GetInt ("mute") == 1) {
             isMuted = true;
         }
-        GameObject soundObnect = GameObject.Find ("click_sound");
+        GameObject soundObject = GameObject.Find ("click_sound");
 
-        if (soundObnect != null) {
-            clickSound = soundObnect.GetComponent<ClickSound> ();
+        if (soundObject != null) {
+            clickSound = soundObject.GetComponent<ClickSound> ();
 
             if (clickSound != null) {
-                foreach (Button butt in	allButtons) {
-                    butt.onClick.AddListener (clickSound.click);
+                foreach (Button button in	allButtons) {
+                    button.onClick.AddListener (clickSound.click);
                 }
             }
         }
@@ -294,12 +294,12 @@ public class ContainerController : MonoBehaviour
     private void ResizeGrid ()
     {
         resizing = true;
-        float scroreAreaRatio = 0.73f;
+        float scoreAreaRatio = 0.73f;
         float gridSizeRatio = 0.95f;
         // In landscape the two ratios swap, so height is limited to 95% of the screen and width to
         // 73%.
         if (screenSize.x > screenSize.y) {
-            scroreAreaRatio = gridSizeRatio;
+            scoreAreaRatio = gridSizeRatio;
             gridSizeRatio = 0.73f;
         }
         if (grid != null) {
@@ -309,7 +309,7 @@ public class ContainerController : MonoBehaviour
         grid = new List<List<GameObject>> ();
         // Boxes are square: size comes from the height limit first, and if six of them would be
         // too wide, from the width limit instead.
-        height = screenSize.y * scroreAreaRatio;
+        height = screenSize.y * scoreAreaRatio;
         float targetBoxSize = height / 6;
         width = targetBoxSize * 6;
         if (width / screenSize.x > gridSizeRatio) {
@@ -405,7 +405,7 @@ public class ContainerController : MonoBehaviour
             newHighScorelabel.SetActive (true);
         }
 
-        Helpers.PrintT ();
+        Helpers.PrintScoreTables ();
         string mode = "Timer";
         if (type == Helpers.GameMode.MovesMode) {
             mode = "Moves";
@@ -436,7 +436,7 @@ public class ContainerController : MonoBehaviour
         if (serverConnector != null) {
             GlobalDataManager manager = serverConnector.GetComponent<GlobalDataManager> ();
             if (manager != null) {
-                manager.UploadData (userId, userName, scores, quality, mode, myResult);
+                manager.UploadData (userId, userName, scores, quality, mode, UploadResult);
             }
         }
 
@@ -445,7 +445,7 @@ public class ContainerController : MonoBehaviour
         }
     }
 
-    void myResult (bool result) {
+    void UploadResult (bool result) {
         Debug.Log ("Upload Result " + result);
     }
 
@@ -646,23 +646,23 @@ public class ContainerController : MonoBehaviour
         // red tiles gives ratio 1/3, so the bar spans a third of the screen width. When the loop
         // is closed, ratio is 1.
         if (selectedObjects != null && selectedObjects.Count >= 2) {
-            int selecedObjectCount = selectedObjects.Count;
+            int selectedObjectCount = selectedObjects.Count;
             int allOfThisTypeCount = 0;
-            GameObject selecteProtype = grid [selectedObjects [0].x] [selectedObjects [0].y];
+            GameObject selectedPrototype = grid [selectedObjects [0].x] [selectedObjects [0].y];
             if (extraObjects != null) {
-                selecedObjectCount += extraObjects.Count;
-                allOfThisTypeCount = selecedObjectCount;
+                selectedObjectCount += extraObjects.Count;
+                allOfThisTypeCount = selectedObjectCount;
             } else {
                 for (int i = 0; i < 6; i++) {
                     for (int j = 0; j < 6; j++) {
-                        if (isEquals (selecteProtype, grid [i] [j])) {
+                        if (isEquals (selectedPrototype, grid [i] [j])) {
                             allOfThisTypeCount++;
                         }
                     }
                 }
             }
-            selectedPowerObject.GetComponent<SpriteRenderer> ().color = selecteProtype.GetComponent<ObjectController> ().getColor ();
-            float ratio = (float)selecedObjectCount / allOfThisTypeCount;
+            selectedPowerObject.GetComponent<SpriteRenderer> ().color = selectedPrototype.GetComponent<ObjectController> ().getColor ();
+            float ratio = (float)selectedObjectCount / allOfThisTypeCount;
             Helpers.ResizeGameObjectTo (selectedPowerObject, screenSize.x * ratio, screenSize.y * powerObjectHeight);
         } else {
             // With no selection the bar shrinks to 75% of its width each frame, so it decays
@@ -876,9 +876,9 @@ public class ContainerController : MonoBehaviour
 
         // After gravity, the toBeFilled empty cells are always the top ones. With 2 tiles missing,
         // the new tiles go to rows 4 and 5.
-        int upperStr = 6 - toBeFilled;
+        int upperStart = 6 - toBeFilled;
         for (int i = 0; i < toBeFilled; i++) {
-            MoveObjectTo (newObjects [i], new Position (i + upperStr, col));
+            MoveObjectTo (newObjects [i], new Position (i + upperStart, col));
         }
     }
 
@@ -966,26 +966,26 @@ public class ContainerController : MonoBehaviour
 
     void SwapTheGrid ()
     {
-        Position aa;
-        aa.y = Random.Range (0, 6); 
-        aa.x = Random.Range (0, 6); 
-        Position ba;
-        ba.y = Random.Range (0, 6); 
-        ba.x = Random.Range (0, 6); 
+        Position a;
+        a.y = Random.Range (0, 6); 
+        a.x = Random.Range (0, 6); 
+        Position b;
+        b.y = Random.Range (0, 6); 
+        b.x = Random.Range (0, 6); 
         // This draw does not replace the first one: after the recursive call, this frame still
-        // swaps aa with ba. When the two are the same cell, that swap moves the tile onto itself.
-        if (aa.Equals (ba)) {
+        // swaps a with b. When the two are the same cell, that swap moves the tile onto itself.
+        if (a.Equals (b)) {
             SwapTheGrid ();
         }
-        SwapObjects (aa, ba);
+        SwapObjects (a, b);
     }
 
     void SwapObjects (Position a, Position b)
     {
-        GameObject aaObj = grid [a.x] [a.y];
-        GameObject baObj = grid [b.x] [b.y];
-        MoveObjectTo (aaObj, b);
-        MoveObjectTo (baObj, a);
+        GameObject aObj = grid [a.x] [a.y];
+        GameObject bObj = grid [b.x] [b.y];
+        MoveObjectTo (aObj, b);
+        MoveObjectTo (bObj, a);
     }
 
     void TouchDown ()
@@ -1132,20 +1132,20 @@ public class ContainerController : MonoBehaviour
                 return;
             }
             GameObject lineObj = new GameObject ();
-            LineRenderer lre = lineObj.AddComponent ("LineRenderer") as LineRenderer;
-            lre.SetVertexCount (2);
-            lre.SetPosition (1, current);
-            lre.SetPosition (0, vertices [vertices.Count - 1]);
-            lre.SetColors (currentColor, currentColor);
-            lre.useWorldSpace = true;
-            lre.material = lineMaterial;
-            lre.sortingLayerName = "Lines";
+            LineRenderer lineRenderer = lineObj.AddComponent ("LineRenderer") as LineRenderer;
+            lineRenderer.SetVertexCount (2);
+            lineRenderer.SetPosition (1, current);
+            lineRenderer.SetPosition (0, vertices [vertices.Count - 1]);
+            lineRenderer.SetColors (currentColor, currentColor);
+            lineRenderer.useWorldSpace = true;
+            lineRenderer.material = lineMaterial;
+            lineRenderer.sortingLayerName = "Lines";
             if (lines == null) {
                 lines = new List<LineRenderer> ();
                 linesObjs = new List<GameObject> ();
             }
-            lre.SetWidth (.2f, .2f);
-            lines.Add (lre);
+            lineRenderer.SetWidth (.2f, .2f);
+            lines.Add (lineRenderer);
             linesObjs.Add (lineObj);
             vertices.Add (current);
         }

@@ -81,7 +81,7 @@ public static class Helpers
         return new List<string> { "" + rank, names[rank - 1], scores[rank - 1] };
     }
 
-    public static void PrintT()
+    public static void PrintScoreTables()
     {
         foreach (GameMode mode in new GameMode[] { GameMode.TimeMode, GameMode.MovesMode })
         {

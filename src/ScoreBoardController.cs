@@ -143,11 +143,11 @@ public class ScoreBoardController : MonoBehaviour
             Destroy(invitationButton);
             Destroy(fbBackButton);
             logMessage.GetComponent<Text>().text = "Loading...";
-            GameObject DM = GameObject.Find("DataManager");
-            if (DM != null)
+            GameObject dataManagerObject = GameObject.Find("DataManager");
+            if (dataManagerObject != null)
             {
-                DataManager = DM.GetComponent<GlobalDataManager>();
-                if (DM != null)
+                DataManager = dataManagerObject.GetComponent<GlobalDataManager>();
+                if (dataManagerObject != null)
                 {
                     string[] details = null;
                     // Pending upload data is only read when updateHighScoreRequire is 1. If both
@@ -928,7 +928,7 @@ public class ScoreBoardController : MonoBehaviour
         logMessage.SetActive(!hasData);
     }
 
-    private void DeactiveRows()
+    private void DeactivateRows()
     {
         for (int i = 0; i < ranksRows.Count; i++)
         {
@@ -976,7 +976,7 @@ public class ScoreBoardController : MonoBehaviour
                     }
                     else
                     {
-                        DeactiveRows();
+                        DeactivateRows();
                         logMessage.GetComponent<Text>().text = "Loading...";
                         logMessage.SetActive(true);
                     }
@@ -989,7 +989,7 @@ public class ScoreBoardController : MonoBehaviour
                     }
                     else
                     {
-                        DeactiveRows();
+                        DeactivateRows();
                         logMessage.GetComponent<Text>().text = "Loading...";
                         logMessage.SetActive(true);
                     }
@@ -1005,7 +1005,7 @@ public class ScoreBoardController : MonoBehaviour
                     }
                     else
                     {
-                        DeactiveRows();
+                        DeactivateRows();
                         logMessage.GetComponent<Text>().text = "Loading...";
                         logMessage.SetActive(true);
                     }
@@ -1018,7 +1018,7 @@ public class ScoreBoardController : MonoBehaviour
                     }
                     else
                     {
-                        DeactiveRows();
+                        DeactivateRows();
                         logMessage.GetComponent<Text>().text = "Loading...";
                         logMessage.SetActive(true);
                     }
